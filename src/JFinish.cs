@@ -41,6 +41,7 @@ public class JFinish : MonoBehaviour {
 	
 	void Start ()
 	{	
+		GetPorts ();
 		if (!cars_Position_Manager) {
 			cars_Position_Manager = FindObjectOfType (typeof(GameManager)) as GameManager;
 		}

@@ -1,0 +1,71 @@
+using UnityEngine;
+
+public class JFinish3 : MonoBehaviour {
+	public Rigidbody who;
+	public int round3 = 1;
+	private float bestTime = -1;
+	private float roundTime = -1;
+	public JPort[] ports;
+	private bool started;
+	private float startTime;
+	private float passTime;
+	public int targetPort;
+	[HideInInspector]
+	public float distToTarget;
+	
+	void Start () {
+		for (var i=0; i<ports.Length; i++) {
+			var port = ports[i];
+			port.finish3 = this;
+			port.nr3 = i;
+		}
+
+		if (!started) {
+			started = true;
+			startTime = Time.time;
+			passTime = startTime;
+		}
+	}
+
+	void ClearPorts () {
+		foreach (var port in ports)
+			port.passed3 = false;
+		targetPort = 0;
+	}
+
+	public bool PassPort (int nr3) {
+		if (!started)
+			return false;
+		if (targetPort == nr3) {
+			targetPort = nr3 + 1;
+			return true;
+		} else 
+			return nr3 < targetPort;
+	}
+	
+	public Vector3 Target () {
+		if (started && targetPort < ports.Length)
+			return ports[targetPort].transform.position;
+		else
+			return transform.position;
+	}
+
+	void OnTriggerEnter (Collider colInfo) {
+		if (colInfo.attachedRigidbody != who)
+			return;
+		if (targetPort >= ports.Length) {
+			ClearPorts ();
+			round3++;
+			var time = Time.time;
+			roundTime = time - passTime;
+			passTime = time;
+			if (roundTime < bestTime || bestTime <= 0)
+				bestTime = roundTime;
+		} 
+
+	}
+	
+	void Update () {
+		distToTarget = Vector3.Distance (Target(), who.transform.position);
+	}
+}
