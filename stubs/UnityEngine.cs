@@ -176,14 +176,9 @@ namespace UnityEngine {
 	public class GUISkin : Object {
 	}
 
+	// Where a button would be drawn; nothing is drawn here.
 	public struct Rect {
-		public float x, y, width, height;
-
 		public Rect (float x, float y, float width, float height) {
-			this.x = x;
-			this.y = y;
-			this.width = width;
-			this.height = height;
 		}
 	}
 
