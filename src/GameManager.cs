@@ -295,7 +295,7 @@ public class GameManager : MonoBehaviour
 
 		// The text shown assumes the 50-second interval minus the 10 + 1 + 5 seconds this
 		// coroutine waits before and during it.
-		if (nrOfCars > 1 && elimModePref == "TimedElim") {
+		if (nrOfCars > 1 && elimModePref == "TimedElim" && IsInvoking ("EliminateCar")) {
 			messages.text = "NEXT ELIMINATION IN 40 SECONDS";
 		}
 		yield return new WaitForSeconds (5);
@@ -303,8 +303,8 @@ public class GameManager : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Freezes the last computed place as the final result; currentPos starts at 8 when no ranking
-	/// ran yet.
+	/// Freezes the last computed place as the final result and ends the timed eliminations;
+	/// currentPos starts at 8 when no ranking ran yet.
 	/// </summary>
 	public void StopUpdatePos () {
 		
@@ -327,6 +327,7 @@ public class GameManager : MonoBehaviour
 		}
 
 		CancelInvoke ("UpdatePosition");
+		CancelInvoke ("EliminateCar");
 
 	}
 }

@@ -66,9 +66,7 @@ public class JFinish : MonoBehaviour {
 			who = GameObject.FindWithTag ("Player").rigidbody;
 		}
 
-		// The default here is "Elimination", while GameManager defaults to "Race", so an unset
-		// preference is read differently by the two scripts.
-		raceModePref = PlayerPrefs.GetString ("raceModePref", "Elimination");
+		raceModePref = PlayerPrefs.GetString ("raceModePref", "Race");
 		elimModePref = PlayerPrefs.GetString ("elimModePref", "EveryLapElim");
 		lapsPrefs = PlayerPrefs.GetInt ("lapsPrefs", 0);
 		if (lapsPrefs == 0) {

@@ -67,6 +67,10 @@ namespace UnityEngine {
 		public void CancelInvoke (string methodName) {
 			Engine.invokes.RemoveAll (invoke => invoke.owner == this && invoke.method == methodName);
 		}
+
+		public bool IsInvoking (string methodName) {
+			return Engine.invokes.Exists (invoke => invoke.owner == this && invoke.method == methodName);
+		}
 	}
 
 	public class GameObject : Object {

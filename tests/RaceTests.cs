@@ -113,6 +113,14 @@ public class RaceTests {
 		race.Run (11);
 		Assert.Equal ("NEXT ELIMINATION IN 40 SECONDS", Hud ("Messages"));
 		Assert.Equal ("3/-", Hud ("Lap_Number_Counter"));
+		// Once the player is out, no warning and no elimination follow.
+		race.Run (139);
+		Assert.Equal ("You were eliminated!", Hud ("Messages"));
+		race.Run (11);
+		Assert.Equal ("", Hud ("Messages"));
+		race.Run (39);
+		Assert.Equal ("", Hud ("Messages"));
+		Assert.Equal (4, CompCars ());
 	}
 
 	[Fact]
