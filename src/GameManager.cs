@@ -66,14 +66,14 @@ public class GameManager : MonoBehaviour
 	public GameObject compCar5;
 	public GameObject compCar6;
 	public GameObject compCar7;
-	private float Player;
-	private float compCar1Float;
-	private float compCar2Float;
-	private float compCar3Float;
-	private float compCar4Float;
-	private float compCar5Float;
-	private float compCar6Float;
-	private float compCar7Float;
+	private float playerPoints;
+	private float compCar1Points;
+	private float compCar2Points;
+	private float compCar3Points;
+	private float compCar4Points;
+	private float compCar5Points;
+	private float compCar6Points;
+	private float compCar7Points;
 	public static int PlayerIndex;
 	public static int compCar1Index;
 	public static int compCar2Index;
@@ -162,24 +162,24 @@ public class GameManager : MonoBehaviour
 	{
 		// Example: lap 2 at port 5, 300 units from the next port gives 2*200 + 5 - 3 = 402. The
 		// 200 per lap assumes fewer than 200 ports, so a later lap always outranks an earlier one.
-		Player = JPort.PlayerScore - finish.distToTarget / 100;
-		compCar1Float = JPort.Comp0Score - finish0.distToTarget / 100;
-		compCar2Float = JPort.Comp1Score - finish1.distToTarget / 100;
-		compCar3Float = JPort.Comp2Score - finish2.distToTarget / 100;
-		compCar4Float = JPort.Comp3Score - finish3.distToTarget / 100;
-		compCar5Float = JPort.Comp4Score - finish4.distToTarget / 100;
-		compCar6Float = JPort.Comp5Score - finish5.distToTarget / 100;
-        compCar7Float = JPort.Comp6Score - finish6.distToTarget / 100;
+		playerPoints = JPort.PlayerScore - finish.distToTarget / 100;
+		compCar1Points = JPort.Comp0Score - finish0.distToTarget / 100;
+		compCar2Points = JPort.Comp1Score - finish1.distToTarget / 100;
+		compCar3Points = JPort.Comp2Score - finish2.distToTarget / 100;
+		compCar4Points = JPort.Comp3Score - finish3.distToTarget / 100;
+		compCar5Points = JPort.Comp4Score - finish4.distToTarget / 100;
+		compCar6Points = JPort.Comp5Score - finish5.distToTarget / 100;
+        compCar7Points = JPort.Comp6Score - finish6.distToTarget / 100;
 
 		myArrayList = new System.Collections.ArrayList ();
-		myPlayer = new RaceCar (Player, "Player");
-		mycompCar1 = new RaceCar (compCar1Float, "compCar1");
-		mycompCar2 = new RaceCar (compCar2Float, "compCar2");
-		mycompCar3 = new RaceCar (compCar3Float, "compCar3");
-		mycompCar4 = new RaceCar (compCar4Float, "compCar4");
-		mycompCar5 = new RaceCar (compCar5Float, "compCar5");
-		mycompCar6 = new RaceCar (compCar6Float, "compCar6");
-		mycompCar7 = new RaceCar (compCar7Float, "compCar7");
+		myPlayer = new RaceCar (playerPoints, "Player");
+		mycompCar1 = new RaceCar (compCar1Points, "compCar1");
+		mycompCar2 = new RaceCar (compCar2Points, "compCar2");
+		mycompCar3 = new RaceCar (compCar3Points, "compCar3");
+		mycompCar4 = new RaceCar (compCar4Points, "compCar4");
+		mycompCar5 = new RaceCar (compCar5Points, "compCar5");
+		mycompCar6 = new RaceCar (compCar6Points, "compCar6");
+		mycompCar7 = new RaceCar (compCar7Points, "compCar7");
 
 		myArrayList.Add (myPlayer);
 		// Inactive cars are left out, so a car that was eliminated no longer counts in the total;
